@@ -415,7 +415,7 @@ namespace UpdateManager
             DateTime Transfer1StartTime = DateTime.Now;
             
             Directory = Path.GetFullPath(Directory);
-            string DownloadedFile = Directory + "\\" + FileName;
+            string DownloadedFile = Path.Combine(Directory, FileName);
 
             m_DownloadAgent.StartTransfering(FileName, DownloadedFile, 0, false, true);
 
@@ -438,7 +438,7 @@ namespace UpdateManager
                         // Try to keep process alive
                         SendMessage(ApplicationTexts.Global.Text(ApplicationTexts.ID.UPDATE_BOX_DOWNLOAD_START) + " : " + 
                             ApplicationTexts.Global.Text(ApplicationTexts.ID.UPDATE_BOX_DOWNLOAD_NO_RESPONSE), -1);
-                        m_DownloadAgent.StartTransfering(FileName, Directory, 0, false, true);
+                        m_DownloadAgent.StartTransfering(FileName, DownloadedFile, 0, false, true);
                     }
                     else if (m_DownloadAgent.Status == string.Empty)
                     {
@@ -463,7 +463,7 @@ namespace UpdateManager
                         LastPercentage1Time = DateTime.Now;
 
                         // Retry transfer
-                        m_DownloadAgent.StartTransfering(FileName, Directory, 0, false, true);
+                        m_DownloadAgent.StartTransfering(FileName, DownloadedFile, 0, false, true);
 
                         if (DateTime.Compare(DateTime.Now, Transfer1StartTime.AddMinutes(1)) > 0)
                         {

@@ -1,0 +1,13 @@
+using System;
+
+namespace UpdateManager
+{
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main()
+        {
+            UpdateManager.RunUpdate();
+        }
+    }
+}
