@@ -17,7 +17,7 @@ namespace MPhoto.Utilities
 
         private FTPSettings m_Settings;
         private Thread m_TransferThread;
-        private FtpWebRequest m_Request;
+        private volatile FtpWebRequest m_Request;
 
         // Written last by the transfer thread, so that a reader who sees it false sees the outcome too
         private volatile bool m_IsRunning = false;
@@ -64,7 +64,10 @@ namespace MPhoto.Utilities
             if ((m_TransferThread != null) && (m_TransferThread.IsAlive))
             {
                 // Aborting the request frees a thread that waits on a stalled server
-                m_Request.Abort();
+                if (m_Request != null)
+                {
+                    m_Request.Abort();
+                }
                 m_TransferThread.Abort();
                 m_TransferThread.Join();
             }
