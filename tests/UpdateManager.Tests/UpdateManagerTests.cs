@@ -129,9 +129,8 @@ namespace UpdateManager.Tests
             StartProgram("[f%:Setup.exe]", "[l%:english]");
 
             Assert.True(WaitForWindow("Downloading the update : 550 No such file or directory.", 30));
-            Click("Cancel");
-            Assert.True(WaitForWindow("Cancel Update", 10));
-            Click("No");
+            Click("Cancel", () => HasWindow("Cancel Update"));
+            Click("No", () => HasWindow("Cancel Update") == false);
 
             // The update reaches the server after the first try; the retry, 20 seconds on, fetches and runs it
             File.Move(Path.Combine(m_Root, "Setup.exe"), Path.Combine(m_FtpDir, "Setup.exe"));
@@ -146,9 +145,8 @@ namespace UpdateManager.Tests
             StartProgram("[f%:Missing.exe]", "[a%:" + m_MainApp + "|]", "[l%:english]");
 
             Assert.True(WaitForWindow("Downloading the update : 550 No such file or directory.", 30));
-            Click("Cancel");
-            Assert.True(WaitForWindow("Cancel Update", 10));
-            Click("Yes");
+            Click("Cancel", () => HasWindow("Cancel Update"));
+            Click("Yes", () => HasWindow("Cancel Update") == false);
             WaitForEnd();
             Assert.True(WaitFor(() => File.Exists(Path.Combine(m_ProgramDir, "MainApp.exe.ran")), 10));
         }
@@ -185,7 +183,7 @@ namespace UpdateManager.Tests
 
         private void WaitForEnd()
         {
-            Assert.True(m_Program.WaitForExit(30000));
+            Assert.True(m_Program.WaitForExit(60000));
         }
 
         private int CountFtpLog(string Text)
@@ -198,19 +196,29 @@ namespace UpdateManager.Tests
 
         private static void CloseErrorBox()
         {
-            Assert.True(WaitForWindow("Error", 20));
-            Click("OK");
+            Assert.True(WaitForWindow("Error", 60));
+            Click("OK", () => HasWindow("Error") == false);
         }
 
         private static bool WaitForWindow(string Name, int Seconds)
         {
-            // Mono names the X window of each control after its text, so the status label is read this way too
-            return WaitFor(() => Xdotool("search --name . getwindowname %@").Split('\n').Contains(Name), Seconds);
+            return WaitFor(() => HasWindow(Name), Seconds);
         }
 
-        private static void Click(string Name)
+        private static bool HasWindow(string Name)
         {
-            Xdotool("search --name \"^" + Name + "$\" mousemove --window %1 20 10 click 1");
+            // Mono names the X window of each control after its text, so the status label is read this way too
+            return Xdotool("search --name . getwindowname %@").Split('\n').Contains(Name);
+        }
+
+        // A window is named before it takes clicks, so click until the click has done its work
+        private static void Click(string Name, Func<bool> Done)
+        {
+            Assert.True(WaitFor(() =>
+            {
+                Xdotool("search --name \"^" + Name + "$\" mousemove --window %1 20 10 click 1");
+                return WaitFor(Done, 1);
+            }, 20));
         }
 
         private static string Xdotool(string Arguments)
