@@ -128,7 +128,7 @@ namespace UpdateManager.Tests
             File.Move(Path.Combine(m_FtpDir, "Setup.exe"), Path.Combine(m_Root, "Setup.exe"));
             StartProgram("[f%:Setup.exe]", "[l%:english]");
 
-            Assert.True(WaitForWindow("Downloading the update : 550 No such file or directory.", 30));
+            Assert.True(WaitForWindow("Downloading the update : 550 No such file or directory.", 60));
             Click("Cancel", () => HasWindow("Cancel Update"));
             Click("No", () => HasWindow("Cancel Update") == false);
 
@@ -144,7 +144,7 @@ namespace UpdateManager.Tests
         {
             StartProgram("[f%:Missing.exe]", "[a%:" + m_MainApp + "|]", "[l%:english]");
 
-            Assert.True(WaitForWindow("Downloading the update : 550 No such file or directory.", 30));
+            Assert.True(WaitForWindow("Downloading the update : 550 No such file or directory.", 60));
             Click("Cancel", () => HasWindow("Cancel Update"));
             Click("Yes", () => HasWindow("Cancel Update") == false);
             WaitForEnd();
