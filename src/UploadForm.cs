@@ -165,9 +165,8 @@ namespace UpdateManager
             {
                 mHandle = new System.Threading.Mutex(true, SingletonName);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string STR = e.Message;
                 return;
             }
 
@@ -191,9 +190,8 @@ namespace UpdateManager
                 {
                     System.Diagnostics.Process.Start(MainAppsToRun[i]);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string str = e.Message;
                 }
             }
         }
@@ -297,9 +295,8 @@ namespace UpdateManager
             {
                 MPRAppTexts.Init(Path.Combine(Application.StartupPath, "Lang"), m_CurrentLanguage);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string STR = e.Message;
                 return;
             }
 
@@ -557,9 +554,8 @@ namespace UpdateManager
             {
                 Invoke(new System.Threading.ThreadStart(Hide));
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string STR = e.Message;
             }
         }
 
@@ -571,9 +567,8 @@ namespace UpdateManager
                 Invoke(new System.Threading.ThreadStart(Show));
                 Invoke(new System.Threading.ThreadStart(BringToFront));
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string STR = e.Message;
             }
         }
 
