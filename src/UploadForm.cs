@@ -409,7 +409,7 @@ namespace UpdateManager
 
         private string DownloadFile(string FileName, string Directory)
         {
-            DateTime Transfer1StartTime = DateTime.Now;
+            DateTime TransferStartTime = DateTime.Now;
             
             Directory = Path.GetFullPath(Directory);
             string DownloadedFile = Path.Combine(Directory, FileName);
@@ -419,8 +419,8 @@ namespace UpdateManager
             SendMessage(ApplicationTexts.Global.Text(ApplicationTexts.ID.UPDATE_BOX_DOWNLOAD_START), 2);
 
             bool Finished = false;
-            DateTime LastPercentage1Time = DateTime.Now;
-            ulong LasPercentage1 = 0;
+            DateTime LastProgressTime = DateTime.Now;
+            ulong LastBytesCompleted = 0;
 
             while (false == Finished)
             {
@@ -450,29 +450,28 @@ namespace UpdateManager
                     }
                 }
                 // Check if there any progress - if not, for too long, restart the transfer
-                else if (LasPercentage1 == m_DownloadAgent.BytesCompleted)
+                else if (LastBytesCompleted == m_DownloadAgent.BytesCompleted)
                 {
-                    int CompareResult1 = DateTime.Compare(DateTime.Now, LastPercentage1Time.AddSeconds(CFG_TWENTY_SECONDS));
-                    if (CompareResult1 > 0) // no response for 20 seconds
+                    if (DateTime.Compare(DateTime.Now, LastProgressTime.AddSeconds(CFG_TWENTY_SECONDS)) > 0) // no response for 20 seconds
                     {
-                        // Update last time for percentage1
-                        LasPercentage1 = m_DownloadAgent.BytesCompleted;
-                        LastPercentage1Time = DateTime.Now;
+                        // Update the last progress and its time
+                        LastBytesCompleted = m_DownloadAgent.BytesCompleted;
+                        LastProgressTime = DateTime.Now;
 
                         // Retry transfer
                         m_DownloadAgent.StartTransfering(FileName, DownloadedFile, 0, false, true);
 
-                        if (DateTime.Compare(DateTime.Now, Transfer1StartTime.AddMinutes(1)) > 0)
+                        if (DateTime.Compare(DateTime.Now, TransferStartTime.AddMinutes(1)) > 0)
                         {
-                            Transfer1StartTime = DateTime.Now;
+                            TransferStartTime = DateTime.Now;
                         }
                     }
                 }
                 else
                 {
-                    // Update last time for percentage1
-                    LasPercentage1 = m_DownloadAgent.BytesCompleted;
-                    LastPercentage1Time = DateTime.Now;
+                    // Update the last progress and its time
+                    LastBytesCompleted = m_DownloadAgent.BytesCompleted;
+                    LastProgressTime = DateTime.Now;
 
                     // Update screen
                     SendMessage(ApplicationTexts.Global.Text(ApplicationTexts.ID.UPDATE_BOX_DOWNLOAD_START),
