@@ -42,7 +42,7 @@ namespace UpdateManager
         private FTPSettings m_FtpSettings;
         private Thread m_UpdateThread;
         private FTPAgent m_DownloadAgent;
-        private UpdateManagerConfig m_UploaderCfg;
+        private UpdateManagerConfig m_UpdateManagerCfg;
 
         #endregion
 
@@ -245,19 +245,19 @@ namespace UpdateManager
 
             if (Continue == true)
             {
-                m_UploaderCfg = new UpdateManagerConfig();
-                Continue = m_UploaderCfg.ReadLocalConfig();
+                m_UpdateManagerCfg = new UpdateManagerConfig();
+                Continue = m_UpdateManagerCfg.ReadLocalConfig();
                 if (Continue == true)
                 {
-                    Continue = m_UploaderCfg.ValidateConfig();
+                    Continue = m_UpdateManagerCfg.ValidateConfig();
                     if (Continue == false)
                     {
-                        Error = m_UploaderCfg.GetLastError();
+                        Error = m_UpdateManagerCfg.GetLastError();
                     }
                 }
                 else
                 {
-                    Error = m_UploaderCfg.GetLastError();
+                    Error = m_UpdateManagerCfg.GetLastError();
                 }
             }
             else
@@ -279,7 +279,7 @@ namespace UpdateManager
             
             FileSupport.ResolveWorkingDir();
 
-            m_FtpSettings = m_UploaderCfg.GetFTPSettings();
+            m_FtpSettings = m_UpdateManagerCfg.GetFTPSettings();
             m_FtpSettings.NumOfThreads = 1;
             m_DownloadAgent = new MPhoto.Utilities.FTPAgent(m_FtpSettings);
 
