@@ -356,7 +356,7 @@ namespace UpdateManager
 
             SendMessage(ApplicationTexts.Global.Text(ApplicationTexts.ID.UPDATE_BOX_FINISH), 90);
 
-            System.Threading.Thread.Sleep(1000);
+            System.Threading.Thread.Sleep(CFG_ONE_SEC);
 
             SendEndMessage(ApplicationTexts.Global.Text(ApplicationTexts.ID.UPDATE_BOX_DONE));
         }
